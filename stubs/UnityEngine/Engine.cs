@@ -49,8 +49,6 @@ namespace UnityEngine {
 			foreach (MonoBehaviour script in Scripts()) {
 				Call(script, "Update");
 			}
-			Input.key = null;
-			Input.touches = new Touch[0];
 			Time.frameCount++;
 		}
 
