@@ -348,10 +348,6 @@ public class BallController : MonoBehaviour {
 		setEmission(backgrounds[2].transform.Find("Threshold").Find("Particles").GetComponent<ParticleSystem>(), wave.amplitude >= wave.threshold-wave.frameActiveFactor);
 		setEmission(backgrounds[3].transform.Find("Threshold").Find("Particles").GetComponent<ParticleSystem>(), wave.amplitude >= wave.threshold-wave.frameActiveFactor);
 		setEmission(backgrounds[4].transform.Find("Threshold").Find("Particles").GetComponent<ParticleSystem>(), false);
-		if (wave.amplitude >= wave.threshold-wave.frameActiveFactor) {
-			backgrounds[2].transform.Find("Threshold").GetComponent<MeshRenderer>().material.color = frameActiveColor;
-			backgrounds[3].transform.Find("Threshold").GetComponent<MeshRenderer>().material.color = frameActiveColor;
-		}
 		if (wave.amplitude >= wave.threshold-wave.pulsatingBallFactor) {
 			// The sine phase starts at 0, giving a scale of 1.5 to 2.5 that repeats about every 63
 			// frames.
@@ -364,6 +360,10 @@ public class BallController : MonoBehaviour {
 			pulsatingBallStart = -1;
 		}
 		updateTimeScale();
+		if (wave.amplitude >= wave.threshold-wave.frameActiveFactor) {
+			backgrounds[2].transform.Find("Threshold").GetComponent<MeshRenderer>().material.color = frameActiveColor;
+			backgrounds[3].transform.Find("Threshold").GetComponent<MeshRenderer>().material.color = frameActiveColor;
+		}
 		GetComponents<AudioSource>()[2].volume = mainVolume*0.5f;
 		GetComponents<AudioSource>()[3].volume = mainVolume;
 		GetComponents<AudioSource>()[4].volume = mainVolume;

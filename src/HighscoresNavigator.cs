@@ -22,12 +22,12 @@ public class HighscoresNavigator : MonoBehaviour {
 		List<KeyValuePair<int, string>> highscores = new List<KeyValuePair<int, string>>();
 		try {
 			string line;
-			StreamReader theReader = new StreamReader(highscoreFilename, Encoding.Default);
+			StreamReader theReader = new StreamReader(highscoreFilename, Encoding.UTF8);
 			using (theReader) {
 				do {
 					line = theReader.ReadLine();
 					if (line != null) {
-						string[] entries = line.Split (',');
+						string[] entries = line.Split (new char[] { ',' }, 2);
 						// A malformed line throws and stops loading; the entries read before it
 						// are still shown.
 						highscores.Add(new KeyValuePair<int, string>(int.Parse(entries[0]), entries[1]));

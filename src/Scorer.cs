@@ -79,12 +79,12 @@ public class Scorer : MonoBehaviour {
 		string line;
 		highscoreList.Clear();
 		try{
-			StreamReader reader = new StreamReader(highscoreFilename, System.Text.Encoding.Default);
+			StreamReader reader = new StreamReader(highscoreFilename, System.Text.Encoding.UTF8);
 			using (reader){
 				do{
 					line = reader.ReadLine();
 					if(line != null){
-						string[] splitQuick = line.Split(new char[] { ',' });
+						string[] splitQuick = line.Split(new char[] { ',' }, 2);
 						// Each line is "score,name". A line that fails to parse ends loading, and
 						// the entries read before it are kept.
 						highscoreList.Add(new KeyValuePair<int,string>(int.Parse(splitQuick[0]), splitQuick[1]));

@@ -23,6 +23,7 @@ public class Wave : MonoBehaviour {
 	public float colorChangeTime;
 	public float cameraShakeTime;
 	private float invertedFactor = 1f;
+	private int easeCount;
 	private LineRenderer lineRenderer;
 
 	void Start () {
@@ -58,8 +59,10 @@ public class Wave : MonoBehaviour {
 	}
 
 	public IEnumerator easeAmplitude(float time, float start, float end){
+		// A newer ease takes over, and this one stops.
+		int ease = ++easeCount;
 		float currentTime = time;
-		while(currentTime > 0f){
+		while(currentTime > 0f && ease == easeCount){
 			// This is a linear blend from start to end. If the amplitude passes threshold, it is
 			// clamped and the ease stops early.
 			amplitude = (end - start) * (1f - currentTime / time) + start;
