@@ -65,8 +65,8 @@ public class BallController : MonoBehaviour {
 		tailParticles = transform.Find("TailParticles").GetComponent<ParticleSystem>();
 		transform.Find("TailParticles").GetComponent<Renderer>().material.SetColor("_TintColor", color);
 		ballParticles = transform.Find("BallParticles").GetComponent<ParticleSystem>();
-		ParticleSystem ballCoreGlowParticles = ballParticles.transform.Find("particle core glow").GetComponent<ParticleSystem>();
-		ParticleSystem.ColorOverLifetimeModule cm = ballCoreGlowParticles.colorOverLifetime;
+		ParticleSystem glowParticles = ballParticles.transform.Find("particle core glow").GetComponent<ParticleSystem>();
+		ParticleSystem.ColorOverLifetimeModule cm = glowParticles.colorOverLifetime;
 		Gradient gradient = new Gradient();
 		gradient.SetKeys(
 			new GradientColorKey[] { new GradientColorKey(color, 0.312f), new GradientColorKey(color*0.5f, 0.706f) },
@@ -75,8 +75,8 @@ public class BallController : MonoBehaviour {
 		// Module structs write through to the particle system, so assigning the gradient here
 		// takes effect without reassigning the module.
 		cm.color = gradient;
-		ballCoreGlowParticles = ballParticles.transform.Find("particle glow slave birth").GetComponent<ParticleSystem>();
-		cm = ballCoreGlowParticles.colorOverLifetime;
+		glowParticles = ballParticles.transform.Find("particle glow slave birth").GetComponent<ParticleSystem>();
+		cm = glowParticles.colorOverLifetime;
 		gradient = new Gradient();
 		gradient.SetKeys(
 			new GradientColorKey[] { new GradientColorKey(color, 0.312f), new GradientColorKey(color*0.5f, 0.706f) },
@@ -284,15 +284,15 @@ public class BallController : MonoBehaviour {
 	/// loop reaches it, so it gets no burst.
 	/// </summary>
 	private void setEmission(ParticleSystem particles, bool enabled) {
-		ParticleSystem.EmissionModule emission1 = particles.emission;
-		emission1.enabled = enabled;
+		ParticleSystem.EmissionModule emission = particles.emission;
+		emission.enabled = enabled;
 		ParticleSystem[] childrenParticles = particles.GetComponentsInChildren<ParticleSystem>();
-		foreach (ParticleSystem cp in childrenParticles) {
-			ParticleSystem.EmissionModule emission2 = cp.emission;
-			if (!emission2.enabled && enabled) {
-				cp.Emit(1);
+		foreach (ParticleSystem child in childrenParticles) {
+			ParticleSystem.EmissionModule childEmission = child.emission;
+			if (!childEmission.enabled && enabled) {
+				child.Emit(1);
 			}
-			emission2.enabled = enabled;
+			childEmission.enabled = enabled;
 		}
 	}
 	

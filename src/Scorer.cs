@@ -84,10 +84,10 @@ public class Scorer : MonoBehaviour {
 				do{
 					line = reader.ReadLine();
 					if(line != null){
-						string[] splitQuick = line.Split(new char[] { ',' }, 2);
+						string[] entries = line.Split(new char[] { ',' }, 2);
 						// Each line is "score,name". A line that fails to parse ends loading, and
 						// the entries read before it are kept.
-						highscoreList.Add(new KeyValuePair<int,string>(int.Parse(splitQuick[0]), splitQuick[1]));
+						highscoreList.Add(new KeyValuePair<int,string>(int.Parse(entries[0]), entries[1]));
 						if(highscoreList.Count == 10){
 							break;
 						}
