@@ -131,7 +131,7 @@ public class BallController : MonoBehaviour {
 		Color old = backgrounds[2].transform.Find("Threshold").GetComponent<MeshRenderer>().material.color;
 		backgrounds[2].transform.Find("Threshold").GetComponent<MeshRenderer>().material.color = new Color(color.r, color.g, color.b, old.a);
 		old = backgrounds[3].transform.Find("Threshold").GetComponent<MeshRenderer>().material.color;
-		backgrounds[3].transform.Find("Threshold").GetComponent<MeshRenderer>().material.color = new Color(color.r, color.g, color.b, old.a);;
+		backgrounds[3].transform.Find("Threshold").GetComponent<MeshRenderer>().material.color = new Color(color.r, color.g, color.b, old.a);
 		old = backgrounds[2].transform.Find("Frame").GetComponent<MeshRenderer>().material.color;
 		backgrounds[2].transform.Find("Frame").GetComponent<MeshRenderer>().material.color = new Color(color.r, color.g, color.b, old.a);
 		// When myColorRight is set, the ball's own colour goes on the right side plate (index 3)
@@ -223,7 +223,7 @@ public class BallController : MonoBehaviour {
 					if (Mathf.Abs(Mathf.Abs(transform.localPosition.x-wave.transform.localPosition.x)-wave.threshold) <= wave.skipCloseEnough) {
 						// Passes true when the ball jumps toward the side holding its own colour,
 						// or when the other colour equals the current level so both sides match.
-						scorer.zHit((myColorRight == transform.localPosition.x > wave.transform.localPosition.x || getMyColorIndex() == theOtherColorIndex));
+						scorer.zHit(myColorRight == transform.localPosition.x > wave.transform.localPosition.x || getMyColorIndex() == theOtherColorIndex);
 						wave.skip(transform.localPosition.x > wave.transform.localPosition.x);
 						resetSideColors();
 						comboPlusOne();
@@ -269,9 +269,9 @@ public class BallController : MonoBehaviour {
 		from = 0.0f; to = 1.0f;
 		float scaleAlpha = ((to-from)*(wave.amplitude/wave.threshold))+from; // map to range
 		Vector3 tempScale;
-		tempScale = backgrounds[2].transform.Find("Frame").transform.localScale;
+		tempScale = backgrounds[2].transform.Find("Frame").localScale;
 		tempScale.z = scaleZ*0.1f;
-		backgrounds[2].transform.Find("Frame").transform.localScale = tempScale;
+		backgrounds[2].transform.Find("Frame").localScale = tempScale;
 		Color tempColor = backgrounds[2].transform.Find("Frame").GetComponent<MeshRenderer>().material.color;
 		// Frame alpha pulses between 0.75 and 1 with a one-second period in scaled time.
 		tempColor.a = Mathf.Sin(Time.time*2.0f*Mathf.PI)*0.125f + 0.875f;
@@ -354,7 +354,7 @@ public class BallController : MonoBehaviour {
 			if (pulsatingBallStart == -1) {
 				pulsatingBallStart = Time.frameCount;
 			}
-			float s = Mathf.Sin(((float)(Time.frameCount-pulsatingBallStart))*0.1f)*0.5f + 2.0f;
+			float s = Mathf.Sin((Time.frameCount-pulsatingBallStart)*0.1f)*0.5f + 2.0f;
 			ballParticles.transform.localScale = new Vector3(s, s, s);
 		} else {
 			pulsatingBallStart = -1;

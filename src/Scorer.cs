@@ -17,7 +17,7 @@ public class Scorer : MonoBehaviour {
 	private List<KeyValuePair<int, string>> highscoreList = new List<KeyValuePair<int, string>>();
 
 	void Start () {
-		highscoreFilename = Application.persistentDataPath + "/" + "highscores.txt";
+		highscoreFilename = Application.persistentDataPath + "/highscores.txt";
 		panel.gameObject.SetActive(false);
 		if(!File.Exists(highscoreFilename)){
 			// Creates an empty file so the later read finds something to open.
